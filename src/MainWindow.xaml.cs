@@ -607,6 +607,49 @@ namespace DorveVel
         {
             mPageMainWindows.Sensor_Notification(SensorQS12Obj);
         }
+
+        /// <summary>
+        /// Runs on a worker thread. The bytes are gathered in TempBuffer up to LF. A line of 20
+        /// comma-separated values fills SensorQS12Obj, channel 1's ten then channel 2's ten, and is
+        /// handed to the monitor page on the UI thread. A line longer than TempBuffer, or with
+        /// other than 20 values, is dropped whole.
+        /// </summary>
+        private void OnDataReceived(object sender, SerialDataReceivedEventArgs e)
+        {
+            SerialPort port = (SerialPort)sender;
+            int count = port.Read(buffer, 0, Math.Min(port.BytesToRead, buffer.Length));
+
+            for (int index = 0; index < count; index++)
+            {
+                if (buffer[index] == 0x0A)
+                {
+                    if (BufferLen <= TempBuffer.Length)
+                    {
+                        string[] values = Encoding.ASCII.GetString(TempBuffer, 0, BufferLen).TrimEnd('\r').Split(',');
+                        if (values.Length == SensorQS12Obj.Length)
+                        {
+                            for (int k = 0; k < values.Length; k++)
+                            {
+                                SensorQS12Obj[k / 10, k % 10] = values[k];
+                            }
+                            IsDatatransmit = true;
+                            this.Dispatcher.BeginInvoke(new Action(() => { NotifySensorData(); }));
+                        }
+                    }
+                    BufferLen = 0;
+                }
+                else if (BufferLen < TempBuffer.Length)
+                {
+                    TempBuffer[BufferLen] = buffer[index];
+                    BufferLen++;
+                }
+                else
+                {
+                    // One past the length marks the line as too long until its LF.
+                    BufferLen = TempBuffer.Length + 1;
+                }
+            }
+        }
         #endregion
     }
 }
