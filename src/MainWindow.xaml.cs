@@ -210,6 +210,7 @@ namespace DorveVel
 
         private void WindowStateChangedHandler(object sender, EventArgs e)
         {
+            RefreshMaximizeRestoreButton();
         }
 
         #endregion
@@ -566,14 +567,14 @@ namespace DorveVel
         }
 
         /// <summary>
-        /// Sets the menu drop alignment setting to true when it is not set.
+        /// Sets the menu drop alignment setting to false when it is set.
         /// </summary>
         private static void EnsureStandardPopupAlignment()
         {
-            if (!SystemParameters.MenuDropAlignment)
+            if (SystemParameters.MenuDropAlignment)
             {
                 // The private field is written directly because the public property is read-only.
-                _menuDropAlignmentField?.SetValue(null, true);
+                _menuDropAlignmentField?.SetValue(null, false);
             }
         }
         #endregion

@@ -54,11 +54,10 @@ namespace DorveVel
             foreach (string port in ports)
             {
                 Console.WriteLine(port);
-                // Names are kept in order, and the listing stops at the first one not starting
-                // with "COM", so names after it are not shown.
+                // Names are kept in order, and a name not starting with "COM" is skipped.
                 if (!port.ToUpper().StartsWith("COM"))
                 {
-                    break;
+                    continue;
                 }
                 MenuItem menuItem = new MenuItem();
                 menuItem.Click += new RoutedEventHandler(ComPortMenu_Onclick);
@@ -167,7 +166,7 @@ namespace DorveVel
 
             if (mRS232_AlarmConfig_ApplyEvent != null)
             {
-                mRS232_AlarmConfig_ApplyEvent(mWindSpeedUnit, Convert.ToDouble(TB_Threshold.Text.ToString()));
+                mRS232_AlarmConfig_ApplyEvent(mWindSpeedUnit, Threshold);
             }
 
             PopSetingConfigDialog.IsOpen = true;
