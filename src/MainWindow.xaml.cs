@@ -155,22 +155,26 @@ namespace DorveVel
 
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {
-            // With no stream started, the window closes at once. Otherwise an open port is stopped
-            // first. Close raises the closing event, which shuts the application down.
+            // With no stream started, or no open port, the window closes at once. Otherwise an open
+            // port is stopped first. Close raises the closing event, which shuts the application
+            // down.
             if (CloseAndPelsaLiaReturnFlag != 2)
             {
                 Close();
+                return;
             }
 
             if (_serialPort == null)
             {
                 Close();
+                return;
             }
             else
             {
                 if (!_serialPort.IsOpen)
                 {
                     Close();
+                    return;
                 }
             }
 
@@ -456,13 +460,16 @@ namespace DorveVel
         {
             // e.Source is the item actually clicked. Submenu items use the same handler.
             MenuItem mitem = e.Source as MenuItem;
-            // The underline on all three top-level items is cleared before the switch. Only the
-            // MainMenu cases set one again.
-            for (int index = 1; index <= 3; index++)
+            // A top-level item clears the underline on all three before the switch, and its case
+            // sets its own again. A submenu item leaves the underline on the page shown.
+            if (mitem.Name.StartsWith("MainMenu"))
             {
-                MenuItem mi = (MenuItem)this.FindName("MainMenu" + index);
-                Border br = (Border)mi.Template.FindName("BottomLine", mi);
-                br.BorderBrush = null;
+                for (int index = 1; index <= 3; index++)
+                {
+                    MenuItem mi = (MenuItem)this.FindName("MainMenu" + index);
+                    Border br = (Border)mi.Template.FindName("BottomLine", mi);
+                    br.BorderBrush = null;
+                }
             }
 
             switch (mitem.Name)

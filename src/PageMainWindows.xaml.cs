@@ -219,14 +219,14 @@ namespace DorveVel
             int level;
             if (i_isNum2 == true)
             {
-                level = Convert.ToInt32(Sensor[0, 6]);
-                // The "0°" format appends a degree sign to the whole-number bearing, for example
-                // 270 becomes "270°".
+                level = Convert.ToInt32(i2);
+                // The parsed bearing is rounded to a whole number, and the "0°" format appends a
+                // degree sign, for example 270 becomes "270°".
                 CH1_WindDir = (level).ToString("0°");
             }
             if (j_isNum2 == true)
             {
-                level = Convert.ToInt32(Sensor[1, 6]);
+                level = Convert.ToInt32(j2);
                 CH2_WindDir = (level).ToString("0°");
             }
 
@@ -541,8 +541,9 @@ namespace DorveVel
         }
 
         /// <summary>
-        /// The clock starts only while the page is loaded. Page_Unloaded stops it, so it does not
-        /// keep ticking while another page is shown.
+        /// The clock starts only while the page is loaded. Page_Unloaded stops it and removes the
+        /// handler, so it does not keep ticking while another page is shown, and a page loaded
+        /// again has one handler.
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
@@ -554,6 +555,7 @@ namespace DorveVel
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             timer.Stop();
+            timer.Tick -= timer_Tick;
         }
 
         /// <summary>

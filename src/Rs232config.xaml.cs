@@ -136,7 +136,9 @@ namespace DorveVel
                 mRS232_Config_ApplyEvent(Menu_ComPort, Convert.ToInt32(Menu_BaudRate.Header.ToString()), mStopBits, mParity, e);
             }
 
-            double Threshold = Convert.ToDouble(TB_Threshold.Text.ToString());
+            // Text that is not a number, such as an empty box, reads as 0, the box's starting value.
+            double Threshold = 0;
+            double.TryParse(TB_Threshold.Text.ToString(), out Threshold);
             switch (Menu_Unit.TabIndex)
             {
                 case 0:
@@ -211,20 +213,20 @@ namespace DorveVel
             // 限制只可輸入數字
             int outNumber = 0;
 
-            // The selected text is deleted first, so a typed digit replaces the selection and the
-            // parse check sees the text that would result.
+            // The checks see the text without the selection, which a typed digit replaces. The box
+            // itself is left as it is, so its caret stays put and rejected input deletes nothing.
             int selectionStart = ((TextBox)sender).SelectionStart;
             int selectionLength = ((TextBox)sender).SelectionLength;
-            ((TextBox)sender).Text = ((TextBox)sender).Text.Remove(selectionStart, selectionLength); 
+            string text = ((TextBox)sender).Text.Remove(selectionStart, selectionLength); 
 
-            if (int.TryParse(((TextBox)sender).Text + e.Text, out outNumber) == false)
+            if (int.TryParse(text + e.Text, out outNumber) == false)
                 e.Handled = true;
             else
             {
                 // Input is accepted only while the text has at most 8 characters, so the value
                 // stays at 9 digits. 999999999 is below int.MaxValue, so TryParse does not fail on
                 // length alone.
-                if (((TextBox)sender).Text.Length <= 8)
+                if (text.Length <= 8)
                 {
                     if (Convert.ToInt32(e.Text) > 9)
                     {
@@ -237,7 +239,7 @@ namespace DorveVel
                 }
                 else
                 {
-                    if (((TextBox)sender).Text.Length > 8)
+                    if (text.Length > 8)
                         e.Handled = true;
                 }
             }
