@@ -138,7 +138,7 @@ namespace DorveVel
 
             // Text that is not a number, such as an empty box, reads as 0, the box's starting value.
             double Threshold = 0;
-            double.TryParse(TB_Threshold.Text.ToString(), out Threshold);
+            double.TryParse(TB_Threshold.Text, out Threshold);
             switch (Menu_Unit.TabIndex)
             {
                 case 0:
@@ -248,34 +248,34 @@ namespace DorveVel
         private void ComPortMenu_Onclick(object sender, RoutedEventArgs e)
         {
             MenuItem selectedMenuItem = (MenuItem)sender;
-            Menu_ComPort.Header = (String)selectedMenuItem.Header.ToString();
+            Menu_ComPort.Header = selectedMenuItem.Header.ToString();
         }
 
         private void Menu_BaudRate_Click(object sender, RoutedEventArgs e)
         {
             MenuItem selectedMenuItem = (MenuItem)sender;
-            Menu_BaudRate.Header = (String)selectedMenuItem.Header.ToString();
+            Menu_BaudRate.Header = selectedMenuItem.Header.ToString();
             Menu_BaudRate.TabIndex = selectedMenuItem.TabIndex;
         }
 
         private void Menu_StopBits_Click(object sender, RoutedEventArgs e)
         {
             MenuItem selectedMenuItem = (MenuItem)sender;
-            Menu_StopBits.Header = (String)selectedMenuItem.Header.ToString();
+            Menu_StopBits.Header = selectedMenuItem.Header.ToString();
             Menu_StopBits.TabIndex = selectedMenuItem.TabIndex;
         }
 
         private void Menu_Parity_Click(object sender, RoutedEventArgs e)
         {
             MenuItem selectedMenuItem = (MenuItem)sender;
-            Menu_Parity.Header = (String)selectedMenuItem.Header.ToString();
+            Menu_Parity.Header = selectedMenuItem.Header.ToString();
             Menu_Parity.TabIndex = selectedMenuItem.TabIndex;
         }
 
         private void Menu_Unit_Click(object sender, RoutedEventArgs e)
         {
             MenuItem selectedMenuItem = (MenuItem)sender;
-            Menu_Unit.Header = (String)selectedMenuItem.Header.ToString();
+            Menu_Unit.Header = selectedMenuItem.Header.ToString();
             Menu_Unit.TabIndex = selectedMenuItem.TabIndex;
         }
 
