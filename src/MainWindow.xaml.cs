@@ -239,8 +239,7 @@ namespace DorveVel
             // 1156:818 design ratio. For example, a 1040 work area gives 728 high and 1156 * 728 /
             // 818 ≈ 1029 wide. The two sides are clamped independently to the minimum size and to
             // the designed size, so the ratio only holds when no bound is hit.
-            Rect workingArea = SystemParameters.WorkArea;
-            double newHeight = (workingArea.Height * 0.70);
+            double newHeight = (workarea.Height * 0.70);
             double newWidth = (1156 * (newHeight / 818));
 
             //Min Weight and Height
@@ -388,12 +387,10 @@ namespace DorveVel
             _serialPort = new SerialPort(item.Header.ToString());
             if (_serialPort.PortName.ToLower().StartsWith("com"))
             {
-                _serialPort.PortName = _serialPort.PortName;
                 _serialPort.BaudRate = baudrate;
                 _serialPort.Parity = parity;
                 _serialPort.DataBits = 8;
                 _serialPort.StopBits = stopbit;
-                _serialPort.Handshake = _serialPort.Handshake;
 
                 // Removing the handler before adding it keeps exactly one subscription.
                 _serialPort.DataReceived -= new SerialDataReceivedEventHandler(OnDataReceived);

@@ -195,8 +195,6 @@ namespace DorveVel
                 {
                     CH1_Alarm = false;
                 }
-
-                dataV = dataV * unit_ranges;
             }
 
             if (j_isNum == true)
@@ -212,8 +210,6 @@ namespace DorveVel
                 {
                     CH2_Alarm = false;
                 }
-
-                dataV = dataV * unit_ranges;
             }
 
             int level;
@@ -244,8 +240,6 @@ namespace DorveVel
                         if (i_isNum2 == true)
                         {
                             float value = float.Parse(Sensor[0, 6], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                            WindDirectionLevel(value);
-
                             Dlevel = WindDirectionLevel(value);
                             TB_CH_Single_Direction.Text = DirectionTag[Dlevel];
                             IMG_CH_Single_Pos.Margin = new System.Windows.Thickness(DirectionCHPos[Dlevel, 0], DirectionCHPos[Dlevel, 1], 0, 0);
@@ -294,8 +288,6 @@ namespace DorveVel
                         if (j_isNum2 == true)
                         {
                             float value = float.Parse(Sensor[1, 6], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                            WindDirectionLevel(value);
-
                             Dlevel = WindDirectionLevel(value);
                             TB_CH_Single_Direction.Text = DirectionTag[Dlevel];
                             IMG_CH_Single_Pos.Margin = new System.Windows.Thickness(DirectionCHPos[Dlevel, 0], DirectionCHPos[Dlevel, 1], 0, 0);
@@ -344,8 +336,6 @@ namespace DorveVel
                         if (i_isNum2 == true)
                         {
                             float value = float.Parse(Sensor[0, 6], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                            WindDirectionLevel(value);
-
                             Dlevel = WindDirectionLevel(value);
                             // The two-channel view uses DirectionCH12Pos, whose coordinates suit
                             // the smaller dials. Both channels share the table because each dial
@@ -367,8 +357,6 @@ namespace DorveVel
                         if (j_isNum2 == true)
                         {
                             float value = float.Parse(Sensor[1, 6], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                            WindDirectionLevel(value);
-
                             Dlevel = WindDirectionLevel(value);
                             TB_CH2_Single_Direction.Text = DirectionTag[Dlevel];
                             IMG_CH2_Single_Pos.Margin = new System.Windows.Thickness(DirectionCH12Pos[Dlevel, 0], DirectionCH12Pos[Dlevel, 1], 0, 0);
