@@ -97,7 +97,7 @@ namespace DorveVel
         /// sets handled, so every message still reaches default processing. Only the serial port
         /// list shown on the config page is updated here.
         /// </summary>
-        private IntPtr DeveiceChanged(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        private IntPtr DeviceChanged(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
             if (msg == WM_DEVICECHANGE)
             {
@@ -312,7 +312,7 @@ namespace DorveVel
             var source = PresentationSource.FromVisual(this) as HwndSource;
             // Adding the hook needs the window handle, which exists by Loaded but not in the
             // constructor.
-            source?.AddHook(DeveiceChanged);
+            source?.AddHook(DeviceChanged);
             mPage_RS232_Config.ShowComportMenu(ports);
 
             // The monitor page is shown first, so its menu item starts underlined.
@@ -320,7 +320,7 @@ namespace DorveVel
             Border br = (Border)mi.Template.FindName("BottomLine", mi);
             br.BorderBrush = Brushes.Red;
 
-            mPageMainWindows.ChannelNotifictionEvent(mChannel_Stat);
+            mPageMainWindows.ChannelNotificationEvent(mChannel_Stat);
         }
 
         private void Window_Unloaded(object sender, RoutedEventArgs e)
@@ -519,19 +519,19 @@ namespace DorveVel
                 case "CHMenu1": //CH1
                     {
                         mChannel_Stat = Channel_Stat.CH1;
-                        mPageMainWindows.ChannelNotifictionEvent(mChannel_Stat);
+                        mPageMainWindows.ChannelNotificationEvent(mChannel_Stat);
                         break;
                     }
                 case "CHMenu2": //CH2
                     {
                         mChannel_Stat = Channel_Stat.CH2;
-                        mPageMainWindows.ChannelNotifictionEvent(mChannel_Stat);
+                        mPageMainWindows.ChannelNotificationEvent(mChannel_Stat);
                         break;
                     }
                 case "CHMenu3": //CH1/CH2
                     {
                         mChannel_Stat = Channel_Stat.CH1_CH2;
-                        mPageMainWindows.ChannelNotifictionEvent(mChannel_Stat);
+                        mPageMainWindows.ChannelNotificationEvent(mChannel_Stat);
                         break;
                     }
             }

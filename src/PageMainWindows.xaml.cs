@@ -46,7 +46,7 @@ namespace DorveVel
         /// "0". The single-channel direction text and marker are reset to north first, so a stale
         /// bearing from the previous mode is not shown before the next reading.
         /// </summary>
-        public void ChannelNotifictionEvent(MainWindow.Channel_Stat mChannel_Stat)
+        public void ChannelNotificationEvent(MainWindow.Channel_Stat mChannel_Stat)
         {
             this.mChannel_Stat = mChannel_Stat;
 
@@ -227,7 +227,7 @@ namespace DorveVel
             }
 
             int Dlevel = 0;
-            // Only the view matching the mode set by ChannelNotifictionEvent is updated. Readings
+            // Only the view matching the mode set by ChannelNotificationEvent is updated. Readings
             // for a channel that is not shown are parsed but dropped.
             switch (mChannel_Stat)
             {
